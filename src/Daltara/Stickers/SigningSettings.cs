@@ -1,0 +1,16 @@
+/*
+ * Serializable record of the automatic-signing flag and the provisioning profile values.
+ */
+using System;
+
+namespace Daltara.Stickers
+{
+	[Serializable]
+	public class SigningSettings
+	{
+		public bool AutomaticSigning;
+
+		public string ProvisioningProfileSpecifier;
+		public string ProvisioningProfile;
+	}
+}
