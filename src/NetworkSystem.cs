@@ -16,6 +16,7 @@ public class NetworkSystem : MonoBehaviour
 
     public static bool isOnline = false;
     public float pingInterval = 3.0f;
+    public string pingUrl = "http://www.google.com";
 
     public static DateTime CurrentDate;
     public static double TimeDiffMinutes;
@@ -48,7 +49,7 @@ public class NetworkSystem : MonoBehaviour
     {
         while (true)
         {
-            using (UnityWebRequest request = UnityWebRequest.Get("http://www.google.com"))
+            using (UnityWebRequest request = UnityWebRequest.Get(this.pingUrl))
             {
                 if (!GameController.IsStarted)
                 {

@@ -4,6 +4,20 @@ public class PopupDisplayEvent{}
 
 public class PopupHideEvent{}
 
+public class BuyRewardEvent
+{
+    public string m_type;
+
+    public BuyRewardEvent(string p_type)
+    {
+        m_type = p_type;
+    }
+}
+
+public class NotEnoughCurrencyEvent
+{
+}
+
 public class Popup : MonoBehaviour 
 {
 	public GameObject m_popup;

@@ -1,0 +1,1 @@
+public enum FadeMode { In, Out }

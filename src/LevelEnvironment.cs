@@ -1,0 +1,2 @@
+[System.Flags]
+public enum LevelEnvironment { Forest = 1, Underwater = 2 }

@@ -1,0 +1,1 @@
+public enum MuteType { Music, SFX }

@@ -1,0 +1,1 @@
+public enum PatternDifficulty { Easy, Normal, Hard, Special1, Special2 }

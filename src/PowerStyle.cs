@@ -1,0 +1,1 @@
+public enum PowerStyle { Defensive, Aggressive, Utility }

@@ -1,0 +1,1 @@
+public enum PreviewState { Idle, Hide, AnimationAppear, AnimationHide }

@@ -1,0 +1,1 @@
+public enum ShopItemType { Currency, GameCurrency, Daily, Bundle, Reward }

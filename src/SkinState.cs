@@ -1,0 +1,1 @@
+public enum SkinState { Idle, Victory, Defeat }

@@ -1,0 +1,1 @@
+public enum SkinUnlockType { Reward, Daily }
