@@ -144,6 +144,7 @@ public static partial class Scenes
         GameObject l_offline = Prefab("PopupOffline");
         Add<OfflineMode>(l_offline, o => o.m_title = Label(l_offline, "Title"));
         GameOverPrefab();
+        Add<Image>(_prefabs["RaceBarMarker"] = Host.CreatePrefab("RaceBarMarker", true));
     }
 
     private static GameObject Prefab(string p_name, string p_layer = "Default")

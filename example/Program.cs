@@ -12,10 +12,35 @@ public static class Program
 {
     public static int Main(string[] p_args)
     {
-        UnityEngine.Random.InitState(p_args.Length > 0 ? int.Parse(p_args[0]) : 1);
+        Boot(p_args.Length > 0 ? int.Parse(p_args[0]) : 1);
+        bool l_over = PlayRace();
+
+        Console.WriteLine("Ranking:");
+        foreach (RankingResult l_result in GameController.RankingResults)
+        {
+            Console.WriteLine("  {0}. {1,-10} {2,6:0.00} s", l_result.m_rank, l_result.m_opponent != null ? l_result.m_opponent.m_name : "You", l_result.m_time);
+        }
+        Console.WriteLine("Stars: " + GameController.Stars);
+        Console.WriteLine("League points: " + Game.User.m_leaguePoint + " (" + Game.User.LeagueCurrent.m_name + ")");
+        Console.WriteLine("Race progress: " + Game.User.RaceCurrent.m_progression + "/" + Game.User.RaceCurrent.m_goal);
+        Console.WriteLine("Coins: " + Game.User.m_currency);
+        Console.WriteLine("Games played: " + Game.User.m_gameCounter);
+        Console.WriteLine("Profile saved to " + UserData.Path);
+        return l_over ? 0 : 1;
+    }
+
+    /// <summary>Seeds Random, registers the prefabs and scenes, loads the boot scene and runs until the menu is up.</summary>
+    public static void Boot(int p_seed)
+    {
+        UnityEngine.Random.InitState(p_seed);
         Scenes.Register();
         Host.LoadScene("Boot");
         Host.RunUntil(() => Host.ActiveScene == "SceneMenu", 10f);
+    }
+
+    /// <summary>Presses Play in the menu, dismisses the tutorial if it shows, and plays until the game-over popup is up.</summary>
+    public static bool PlayRace()
+    {
         Array.Find(Object.FindObjectsOfType<LoadScene>(), l => l.m_sceneName == "SceneGame").Load();
         Host.RunUntil(() => GameController.IsStarted || Object.FindObjectOfType<Tutorial>() != null, 10f);
         Tutorial l_tutorial = Object.FindObjectOfType<Tutorial>();
@@ -41,18 +66,6 @@ public static class Program
             }
             Host.Frame();
         }
-
-        Console.WriteLine("Ranking:");
-        foreach (RankingResult l_result in GameController.RankingResults)
-        {
-            Console.WriteLine("  {0}. {1,-10} {2,6:0.00} s", l_result.m_rank, l_result.m_opponent != null ? l_result.m_opponent.m_name : "You", l_result.m_time);
-        }
-        Console.WriteLine("Stars: " + GameController.Stars);
-        Console.WriteLine("League points: " + Game.User.m_leaguePoint + " (" + Game.User.LeagueCurrent.m_name + ")");
-        Console.WriteLine("Race progress: " + Game.User.RaceCurrent.m_progression + "/" + Game.User.RaceCurrent.m_goal);
-        Console.WriteLine("Coins: " + Game.User.m_currency);
-        Console.WriteLine("Games played: " + Game.User.m_gameCounter);
-        Console.WriteLine("Profile saved to " + UserData.Path);
-        return l_over() ? 0 : 1;
+        return l_over();
     }
 }

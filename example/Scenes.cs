@@ -177,10 +177,8 @@ public static partial class Scenes
                 p.m_animation = Clip(l_power, "power_press");
             });
         }
-        GameObject l_raceBar = Ui(l_hud, "RaceBar"), l_markers = Ui(l_raceBar, "Markers"), l_marker = Ui(l_raceBar, "MarkerTemplate");
+        GameObject l_raceBar = Ui(l_hud, "RaceBar"), l_markers = Ui(l_raceBar, "Markers");
         ((RectTransform)l_markers.transform).sizeDelta = new Vector2(600f, 40f);
-        l_marker.SetActive(false);
-        Add<Image>(l_marker);
         Animator l_countdown = Add<Animator>(Ui(l_hud, "Countdown"));
 
         Add<GameController>(new GameObject("GameController"), g =>
@@ -214,7 +212,7 @@ public static partial class Scenes
             g.m_racePositionText = Label(l_raceBar, "Position");
             g.m_racePositionOrdinalText = Label(l_raceBar, "Ordinal");
             g.m_raceBarOpponentParent = (RectTransform)l_markers.transform;
-            g.m_raceBarOpponentPrefab = l_marker;
+            g.m_raceBarOpponentPrefab = _prefabs["RaceBarMarker"];
             g.m_stains = l_stains;
             g.m_thunderEffect = l_thunder;
             g.m_bloodEffect = l_blood;

@@ -46,9 +46,9 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) => _scenes[name] = build;
 
         /// <summary>A prefab asset, found by Resources under that name: its components never wake.</summary>
-        public static GameObject CreatePrefab(string name)
+        public static GameObject CreatePrefab(string name, bool rectTransform = false)
         {
-            var l_go = new GameObject(name);
+            var l_go = new GameObject(name, rectTransform);
             MakeAsset(l_go);
             Prefabs[name] = l_go;
             return l_go;
