@@ -23,6 +23,7 @@ public class AudioSystem : MonoBehaviour
 			_instance = this;
 			
 			DontDestroyOnLoad(this.gameObject);
+			NotificationSystem.Subscribe(this);
 		}
 	}
 
