@@ -43,8 +43,8 @@ public class PatternEdgeContainer : MonoBehaviour
     public void DeletePoint(int p_index)
     {
         m_patternEdge.m_offsetsLeft.RemoveAt(p_index);
-        // The vertex array is reallocated to the new point count before regenerating.
-        _segment.m_VertexBorderArray = new Vector3[m_patternEdge.m_offsetsLeft.Count];
+        // The segment is rebuilt for the new point count before regenerating.
+        ResizeSegment();
         UpdateEdges();
     }
 
@@ -53,8 +53,16 @@ public class PatternEdgeContainer : MonoBehaviour
         // Inserting at p_index moves the original one slot right, so [0,2,5] at index 1 becomes
         // [0,2,2,5].
         m_patternEdge.m_offsetsLeft.Insert(p_index, m_patternEdge.m_offsetsLeft[p_index]);
-        _segment.m_VertexBorderArray = new Vector3[m_patternEdge.m_offsetsLeft.Count];
+        ResizeSegment();
         UpdateEdges();
+    }
+
+    private void ResizeSegment()
+    {
+        Segment l_old = _segment;
+        _segment = SegmentGenerator.CreateSegment(l_old.m_meshFilterBorderLeft, l_old.m_meshFilterPlanLeft, m_patternEdge.m_offsetsLeft.Count, transform);
+        DestroyImmediate(l_old.m_meshFilterBorderLeft.gameObject);
+        DestroyImmediate(l_old.m_meshFilterPlanLeft.gameObject);
     }
 
     private void OnDrawGizmosSelected()
