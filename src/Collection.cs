@@ -124,6 +124,7 @@ public class Collection : MonoBehaviour
 		for (int i = m_root.childCount - 1; i >= 0; i--)
 		{
 			Destroy(m_root.GetChild(i).gameObject);
+			m_root.GetChild(i).SetParent(null);
 		}
 
 		_init = false;
