@@ -15,11 +15,14 @@ using Object = UnityEngine.Object;
 
 public class PowerTests
 {
-    private readonly List<object> _events = new List<object>();
+    private readonly Recorder _events = new Recorder();
 
-    public void HandleEvent(KillEvent p_event) => _events.Add(p_event);
-    public void HandleEvent(StainEvent p_event) => _events.Add(p_event);
-    public void HandleEvent(PowerCloudEvent p_event) => _events.Add(p_event);
+    public class Recorder : List<object>
+    {
+        public void HandleEvent(KillEvent p_event) => Add(p_event);
+        public void HandleEvent(StainEvent p_event) => Add(p_event);
+        public void HandleEvent(PowerCloudEvent p_event) => Add(p_event);
+    }
 
     [Fact]
     public void PowerButtonsUseTheSkinsPowersUntilTheirCountRunsOut()
@@ -257,7 +260,7 @@ public class PowerTests
         }
         Array.Find(Object.FindObjectsOfType<LoadScene>(), l => l.m_sceneName == "SceneGame").Load();
         Host.RunUntil(() => GameController.IsStarted, 10f);
-        NotificationSystem.Subscribe(this);
+        NotificationSystem.Subscribe(_events);
         return GameplayController.Blobs.Select(b => b.GetComponent<Blob>()).Where(b => !b.m_player).ToArray();
     }
 
