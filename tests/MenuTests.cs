@@ -129,6 +129,7 @@ public class MenuTests
         Assert.Null(Play.Find<RewardController>());
 
         Game.User.m_currency = 5000;
+        NetworkSystem.TimeDiffMinutes = 0; // the daily offer needs the clock in time with the server
         RewardSystem.RandomDaily(out SkinSetting l_skin, out TokenData l_token);
         int l_count = l_token?.m_count ?? 0;
         int l_price = (l_skin ?? Game.Data.m_skins.Find(s => s.m_id == l_token.m_skinId)).Price;
