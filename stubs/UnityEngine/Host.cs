@@ -20,10 +20,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
-        private static readonly List<(Object obj, float time)> _destroy = new List<(Object, float)>();
-        private static readonly List<(MonoBehaviour target, string method, float time)> _invokes = new List<(MonoBehaviour, string, float)>();
+        private static readonly List<(Object obj, double time)> _destroy = new List<(Object, double)>();
+        private static readonly List<(MonoBehaviour target, string method, double time)> _invokes = new List<(MonoBehaviour, string, double)>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        private static readonly List<(Action action, float time)> _later = new List<(Action, float)>();
+        private static readonly List<(Action action, double time)> _later = new List<(Action, double)>();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         private static int _loading;
         private static string _sceneToLoad;
@@ -107,17 +107,17 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            float l_end = Time.time + seconds - FrameTime / 2f;
-            while (Time.time < l_end) Frame();
+            double l_end = Time.timeAsDouble + seconds - FrameTime / 2f;
+            while (Time.timeAsDouble < l_end) Frame();
         }
 
         /// <summary>Runs frames until the condition holds or the time is up; tells whether it held.</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds)
         {
-            float l_end = Time.time + maxSeconds;
+            double l_end = Time.timeAsDouble + maxSeconds;
             while (!condition())
             {
-                if (Time.time >= l_end) return false;
+                if (Time.timeAsDouble >= l_end) return false;
                 Frame();
             }
             return true;
@@ -130,7 +130,7 @@ namespace UnityEngine
             _nextKeys.Clear();
             Time.frameCount++;
             Time.deltaTime = FrameTime;
-            Time.time += FrameTime;
+            Time.timeAsDouble += FrameTime;
             StartAll();
             _fixedTime += FrameTime;
             while (_fixedTime >= Time.fixedDeltaTime - 1E-6f)
@@ -150,7 +150,7 @@ namespace UnityEngine
             RunCoroutines(true);
             foreach (var d in _destroy.ToList())
             {
-                if (d.time <= Time.time)
+                if (d.time <= Time.timeAsDouble)
                 {
                     _destroy.Remove(d);
                     if (!Object.IsNull(d.obj)) DestroyNow(d.obj);
@@ -229,7 +229,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float t) => _destroy.Add((obj, Time.time + t));
+        internal static void ScheduleDestroy(Object obj, float t) => _destroy.Add((obj, Time.timeAsDouble + t));
 
         internal static void DestroyNow(Object obj)
         {
@@ -337,21 +337,21 @@ namespace UnityEngine
 
         // Invoke and coroutines
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time) => _invokes.Add((target, method, Time.time + time));
+        internal static void AddInvoke(MonoBehaviour target, string method, float time) => _invokes.Add((target, method, Time.timeAsDouble + time));
         internal static void CancelInvoke(MonoBehaviour target, string method) => _invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
         internal static bool IsInvoking(MonoBehaviour target, string method) => _invokes.Any(i => i.target == target && i.method == method);
 
         /// <summary>Runs an action of a stand-in (an ads or store callback) that many seconds later, with the invokes.</summary>
-        internal static void Later(float seconds, Action action) => _later.Add((action, Time.time + seconds));
+        internal static void Later(float seconds, Action action) => _later.Add((action, Time.timeAsDouble + seconds));
 
         private static void RunInvokes()
         {
-            foreach (var l in _later.Where(l => l.time <= Time.time + 1E-5f).ToList())
+            foreach (var l in _later.Where(l => l.time <= Time.timeAsDouble + 1E-5).ToList())
             {
                 _later.Remove(l);
                 l.action();
             }
-            foreach (var i in _invokes.Where(i => i.time <= Time.time + 1E-5f).OrderBy(i => i.time).ToList())
+            foreach (var i in _invokes.Where(i => i.time <= Time.timeAsDouble + 1E-5).OrderBy(i => i.time).ToList())
             {
                 _invokes.Remove(i);
                 if (!i.target._destroyed) Send(i.target, i.method);
@@ -381,7 +381,7 @@ namespace UnityEngine
             }
             co.wait = co.routine.Current;
             co.frame = Time.frameCount;
-            if (co.wait is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
+            if (co.wait is WaitForSeconds w) co.resumeTime = Time.timeAsDouble + w.seconds;
             else if (co.wait is IEnumerator e) co.wait = StartCoroutine(co.owner, e);
             _coroutines.Add(co);
         }
@@ -399,7 +399,7 @@ namespace UnityEngine
                 bool l_ready = co.wait switch
                 {
                     WaitForEndOfFrame _ => endOfFrame,
-                    WaitForSeconds _ => !endOfFrame && Time.time >= co.resumeTime - 1E-5f,
+                    WaitForSeconds _ => !endOfFrame && Time.timeAsDouble >= co.resumeTime - 1E-5,
                     Coroutine c => !endOfFrame && c.done,
                     AsyncOperation op => !endOfFrame && op.isDone,
                     _ => !endOfFrame && Time.frameCount > co.frame,
@@ -417,7 +417,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal object wait;
         internal int frame;
-        internal float resumeTime;
+        internal double resumeTime;
         internal bool done;
     }
 
@@ -438,7 +438,8 @@ namespace UnityEngine
     {
         private static float _deltaTime;
         internal static bool inFixedStep;
-        public static float time { get; internal set; }
+        public static double timeAsDouble { get; internal set; }
+        public static float time => (float)timeAsDouble;
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime { get => inFixedStep ? fixedDeltaTime : _deltaTime; internal set => _deltaTime = value; }
