@@ -305,7 +305,7 @@ namespace UnityEngine
                 for (Type t = type; t != null && l_method == null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
                     l_method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(m => m.Name == name && m.GetParameters().Length <= 1).OrderBy(m => m.GetParameters().Length).FirstOrDefault();
+                        .Where(m => m.Name == name).OrderBy(m => m.GetParameters().Length).FirstOrDefault();
                 }
                 _methods[(type, name)] = l_method;
             }

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -257,11 +256,7 @@ namespace UnityEngine
                 object[] l_args = { new RenderTexture(Screen.width, Screen.height, 24), new RenderTexture(Screen.width, Screen.height, 24) };
                 foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
                 {
-                    if (mb._onEnabled)
-                    {
-                        mb.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                            ?.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, l_args, null);
-                    }
+                    if (mb._onEnabled) Send(mb, "OnRenderImage", l_args);
                 }
             }
         }
