@@ -38,8 +38,8 @@ public static class Program
         Host.RunUntil(() => Host.ActiveScene == "SceneMenu", 10f);
     }
 
-    /// <summary>Presses Play in the menu, dismisses the tutorial if it shows, and plays until the game-over popup is up.</summary>
-    public static bool PlayRace()
+    /// <summary>Presses Play in the menu, dismisses the tutorial if it shows, and runs until the race has started.</summary>
+    public static bool StartRace()
     {
         Array.Find(Object.FindObjectsOfType<LoadScene>(), l => l.m_sceneName == "SceneGame").Load();
         Host.RunUntil(() => GameController.IsStarted || Object.FindObjectOfType<Tutorial>() != null, 10f);
@@ -48,8 +48,13 @@ public static class Program
         {
             Host.PointerDown(l_tutorial.gameObject);
         }
-        Host.RunUntil(() => GameController.IsStarted, 10f);
+        return Host.RunUntil(() => GameController.IsStarted, 10f);
+    }
 
+    /// <summary>Starts a race and plays until the game-over popup is up.</summary>
+    public static bool PlayRace()
+    {
+        StartRace();
         float l_end = Time.time + 120f, l_jump = 0f, l_power = Time.time + 3f;
         Func<bool> l_over = () => GameController.IsGameOver && Object.FindObjectOfType<GameOver>() != null && GameController.RankingResults.Count == 4;
         while (!l_over() && Time.time < l_end)

@@ -22,10 +22,7 @@ public class BehaviourTests
     {
         Play.Boot();
         EnvironmentController.RefreshEnvironment();
-        Object.FindObjectsOfType<LoadScene>().First(l => l.m_sceneName == "SceneGame").Load();
-        Host.RunUntil(() => Play.Find<Tutorial>() != null, 10f);
-        Host.PointerDown(Play.Find<Tutorial>().gameObject);
-        Assert.True(Host.RunUntil(() => GameController.IsStarted, 10f));
+        Assert.True(Program.StartRace());
         Transform l_player = GameplayController.Player;
         FollowTarget l_rig = Play.Find<FollowTarget>();
         Parallax l_backdrop = Play.Find<Parallax>();

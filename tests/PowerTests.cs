@@ -258,8 +258,7 @@ public class PowerTests
                 Game.User.m_tokens.Add(new TokenData(p_skin, i) { m_count = 4 });
             }
         }
-        Array.Find(Object.FindObjectsOfType<LoadScene>(), l => l.m_sceneName == "SceneGame").Load();
-        Host.RunUntil(() => GameController.IsStarted, 10f);
+        Program.StartRace();
         NotificationSystem.Subscribe(_events);
         return GameplayController.Blobs.Select(b => b.GetComponent<Blob>()).Where(b => !b.m_player).ToArray();
     }
