@@ -1,6 +1,6 @@
 /*
  * A killing hazard (trap, mine, bomb, fireball, or a blob during an ulti): a blob it touches,
- * other than its sender, loses its shield or dies for m_timer seconds.
+ * other than its sender and not invincible (or finished), loses its shield or dies for m_timer seconds.
  */
 using UnityEngine;
 
@@ -29,6 +29,10 @@ public class Kill : MonoBehaviour
 
     public static void Strike(Blob p_blob, float p_timer)
     {
+        if (p_blob.Invincibility)
+        {
+            return;
+        }
         if (p_blob.HasShield)
         {
             p_blob.DestroyShield();

@@ -1,6 +1,7 @@
 /*
  * The reward chest popup: opens at once when m_auto (the shop's chests), else on Open (its button after
- * a race goal), grants a skin or a power token of m_type, counts it and closes.
+ * a race goal), grants a skin or a power token of m_type (of the next rarity up when none is left),
+ * counts it and closes.
  */
 using Bloop;
 using UnityEngine;
@@ -22,7 +23,12 @@ public class RewardController : MonoBehaviour
     {
         SkinSetting l_skin;
         TokenData l_token;
-        RewardSystem.Draw(m_type, p_count => Random.Range(0, p_count), out l_skin, out l_token);
+        Rarity l_rarity = m_type;
+        RewardSystem.Draw(l_rarity, p_count => Random.Range(0, p_count), out l_skin, out l_token);
+        while (l_skin == null && l_token == null && l_rarity < Rarity.Legendary)
+        {
+            RewardSystem.Draw(++l_rarity, p_count => Random.Range(0, p_count), out l_skin, out l_token);
+        }
         if (l_skin != null)
         {
             Game.UnlockSkin(l_skin);

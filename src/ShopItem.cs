@@ -19,6 +19,6 @@ public class ShopItem
     }
     public string Price
     {
-        get { return m_type == ShopItemType.Currency ? Bloop.Utils.FormatNumber(m_gameCurrencyPrice) : IAPSystem.Price(m_itemId); }
+        get { return m_type == ShopItemType.Reward ? Bloop.Utils.FormatNumber(m_gameCurrencyPrice) : IAPSystem.Price(m_itemId); }
     }
 }

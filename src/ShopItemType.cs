@@ -1,1 +1,1 @@
-public enum ShopItemType { Currency, GameCurrency, Daily, Bundle, Reward }
+public enum ShopItemType { GameCurrency, Daily, Bundle, Reward }

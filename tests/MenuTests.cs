@@ -96,6 +96,13 @@ public class MenuTests
         Assert.Equal((2, 1, 2, 1), (Game.User.m_rewardCounter, Game.User.m_rewardCommonCounter, l_events.Count<ClaimRewardEvent>(), l_events.Count<NewSkinEvent>()));
         Assert.NotSame(l_race, Game.User.m_race);
         Assert.Null(Play.Find<RewardController>());
+
+        // Nothing common left to win: the race chest draws from the next rarity up.
+        Game.User.m_tokens.ForEach(t => t.m_count = TokenData.Max(t.m_skinId, t.m_indexPower));
+        Chest(Rarity.Common, false);
+        Host.Run(0.1f);
+        Play.Find<RewardController>().Open();
+        Assert.Equal(Rarity.Rare, Game.Data.m_skins.Find(s => s.m_id == Game.User.m_skins.Last()).m_rarity);
     }
 
     [Fact]
@@ -106,6 +113,7 @@ public class MenuTests
         RewardSystem.RandomDaily(out SkinSetting l_skin, out TokenData l_token);
         Assert.Equal(l_skin != null ? "skin" : "token", l_events.Last<DisplayDailyOfferEvent>().m_type);
         Assert.Equal(new[] { "", "Common", "Rare", "Legendary", "VIP PASS", "500" }, Cells().Select(c => c.m_name.text));
+        Assert.Equal("100", Cell("Common").m_price.text);
         // No rare or legendary skin is left to win in the first league.
         Assert.Equal(new[] { true, true, false, false, true, true }, Cells().Select(c => c.m_buttonDisplay.m_button.interactable));
 

@@ -100,7 +100,7 @@ public class PowerTests
     }
 
     [Fact]
-    public void TrapKillsABareBlobBreaksAShieldAndSparesTheInvincibleAndItsSender()
+    public void TrapKillsABareBlobBreaksAShieldAndSparesTheInvincibleTheFinishedAndItsSender()
     {
         Blob[] l_opponents = Race();
         Blob l_player = GameplayController.PlayerBlob, l_sender = l_opponents[0], l_shielded = l_opponents[1], l_invincible = l_opponents[2];
@@ -130,6 +130,11 @@ public class PowerTests
         Assert.Equal(new Vector3(1f, 1f, 0f), l_gameplay.m_follow.m_coef);
         Host.Run(4f);
         Assert.False(l_player.Invincibility);
+
+        // A blob that has finished is spared too, so it can't respawn behind the line and finish again.
+        l_sender.m_raceFinish = true;
+        Kill.Strike(l_sender, 2f);
+        Assert.False(l_sender.Killed);
     }
 
     [Fact]
