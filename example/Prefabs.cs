@@ -368,6 +368,17 @@ public static partial class Scenes
             g.m_bottomBarContinue = Clip(Ui(l_gameOver, "BottomBarContinue"), "bottom_bar");
             g.m_bottomBarEnd = Clip(Ui(l_gameOver, "BottomBarEnd"), "bottom_bar");
         });
+
+        // The share button's screenshot: a preview that a share camera's picture fills.
+        GameObject l_shareCamera = Prefab("ShareCamera"), l_screenshot = Ui(l_gameOver, "Screenshot"), l_preview = Ui(l_screenshot, "Preview");
+        Add<Camera>(l_shareCamera);
+        Add<ScreenshotController>(l_screenshot, s =>
+        {
+            s.m_share = l_shareCamera;
+            s.m_image = Picture(l_preview, "Image");
+            s.m_preview = (RectTransform)l_preview.transform;
+            s.m_previewRoot = Ui(l_gameOver, "Share").transform;
+        });
     }
 
     private static RankingResultDisplay RankRow(GameObject p_row)

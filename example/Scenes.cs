@@ -56,7 +56,6 @@ public static partial class Scenes
         Add<ScreenshotSystem>(l_systems);
         Add<NativeShare>(l_systems);
         Add<GiftSystem>(l_systems);
-        Add<BlurScreen>(l_systems, b => b.m_blur = Add<BlurOptimized>(Child(l_systems, "Blur"), o => o.enabled = false));
 
         Add<LoadScene>(new GameObject("Loader"), l =>
         {
@@ -67,6 +66,7 @@ public static partial class Scenes
 
     private static void BuildMenu()
     {
+        MainCamera(new GameObject("Main Camera"));
         GameObject l_menu = new GameObject("Menu", typeof(RectTransform));
         ShopPanel(Ui(l_menu, "Shop"));
 
@@ -115,9 +115,7 @@ public static partial class Scenes
     // GameplayController, whose Awake builds the track and the blobs.
     private static void BuildGame()
     {
-        GameObject l_rig = new GameObject("CameraRig"), l_camera = Child(l_rig, "Main Camera");
-        l_camera.tag = "MainCamera";
-        Add<Camera>(l_camera, c => c.orthographicSize = 6f);
+        GameObject l_rig = new GameObject("CameraRig"), l_camera = MainCamera(Child(l_rig, "Main Camera"));
         FollowTarget l_follow = Add<FollowTarget>(l_rig, f =>
         {
             f.m_camera = true;
@@ -221,6 +219,15 @@ public static partial class Scenes
     }
 
     // Helpers
+
+    // A scene's main camera, with the popups' screen blur: an image effect, off until a popup opens.
+    private static GameObject MainCamera(GameObject p_go)
+    {
+        p_go.tag = "MainCamera";
+        Add<Camera>(p_go, c => c.orthographicSize = 6f);
+        Add<BlurScreen>(p_go, b => b.m_blur = Add<BlurOptimized>(p_go, o => o.enabled = false));
+        return p_go;
+    }
 
     private static GameObject Child(GameObject p_parent, string p_name)
     {

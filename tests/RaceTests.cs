@@ -114,9 +114,11 @@ public class RaceTests
         Assert.Single(l_over.m_bottomBarEnd.played);
         Assert.Null(Play.Find<RewardController>());
 
+        Assert.True(Play.Find<BlurScreen>().m_blur.enabled);
         l_over.PlayAgain();
         Assert.True(Host.RunUntil(() => Play.Find<GameOver>() == null && !GameController.IsGameOver, 3f));
         Assert.Equal("SceneGame", Host.ActiveScene);
+        Assert.False(Play.Find<BlurScreen>().m_blur.enabled);
         l_over = RunToGameOver();
         Assert.True(Game.User.RaceCurrent.Success);
         l_over.Continue();

@@ -105,28 +105,26 @@ public class SystemTests
     }
 
     [Fact]
-    public void ShareScore_WritesPng_SharesLocalizedRank_PublishesOnce_ReviewDoesNothing()
+    public void ShareScore_OnTheGameOverPopup_WritesPng_SharesLocalizedRank_PublishesOnce_ReviewDoesNothing()
     {
         Play.Boot();
+        Assert.True(Program.PlayRace());
         File.Delete(ScreenshotSystem.FilePath());
-        GameController.Rank = 3;
         Got<ShareScoreEvent> l_got = new Got<ShareScoreEvent>();
         NotificationSystem.Subscribe(l_got);
-        ScreenshotController l_shot = new GameObject("Screenshot").AddComponent<ScreenshotController>();
-        l_shot.m_share = new GameObject("ShareCamera", typeof(Camera));
-        int l_calls = AndroidJavaObject.Calls.Count;
+        ScreenshotController l_shot = Play.Find<GameOver>().GetComponentInChildren<ScreenshotController>();
 
         l_shot.ShareScore();
         l_shot.ShareScore();
         Host.Frame();
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(ScreenshotSystem.FilePath()).Take(4));
-        string l_text = "putExtra(EXTRA_TEXT, I finished #3 in my last race! Can you beat me? https://example.com/)";
+        string l_text = "putExtra(EXTRA_TEXT, I finished #" + GameController.Rank + " in my last race! Can you beat me? https://example.com/)";
         Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.EndsWith(l_text));
         Host.Run(1f);
         Assert.Equal(2, AndroidJavaObject.Calls.Count(c => c.EndsWith(l_text)));
         Assert.Equal(1, l_got.m_count);
 
-        l_calls = AndroidJavaObject.Calls.Count;
+        int l_calls = AndroidJavaObject.Calls.Count;
         NativeReviewRequest.RequestReview();
         Assert.Equal(l_calls, AndroidJavaObject.Calls.Count);
     }
