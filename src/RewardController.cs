@@ -24,11 +24,11 @@ public class RewardController : MonoBehaviour
         SkinSetting l_skin;
         TokenData l_token;
         Rarity l_rarity = m_type;
-        RewardSystem.Draw(l_rarity, p_count => Random.Range(0, p_count), out l_skin, out l_token);
-        while (l_skin == null && l_token == null && l_rarity < Rarity.Legendary)
+        do
         {
-            RewardSystem.Draw(++l_rarity, p_count => Random.Range(0, p_count), out l_skin, out l_token);
+            RewardSystem.Draw(l_rarity, p_count => Random.Range(0, p_count), out l_skin, out l_token);
         }
+        while (l_skin == null && l_token == null && l_rarity++ < Rarity.Legendary);
         if (l_skin != null)
         {
             Game.UnlockSkin(l_skin);
