@@ -48,7 +48,7 @@ public class BlurBrightness : MonoBehaviour
     Material CheckShaderAndCreateMaterial(Shader p_s, Material p_m2Create) {
         if (!p_s) {
             Debug.Log("Missing shader in " + ToString());
-            enabled = false;
+            NotSupported();
             return null;
         }
 

@@ -57,7 +57,7 @@ public class NetworkSystem : MonoBehaviour
                     string date = request.GetResponseHeader("Date");
                     if (!string.IsNullOrEmpty(date))
                     {
-                        NetworkSystem.CurrentDate = DateTime.Parse(date);
+                        NetworkSystem.CurrentDate = DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture);
                         TimeSpan timeDiff = DateTime.UtcNow.ToUniversalTime().Subtract(NetworkSystem.CurrentDate.ToUniversalTime());
                         NetworkSystem.TimeDiffMinutes = timeDiff.TotalMinutes;
                     }

@@ -103,7 +103,7 @@ public class PowerDisplay : MonoBehaviour
 				
 
 			if (m_name != null)
-				m_name.text = power_d.m_localizeKey;
+				m_name.text = LanguageManager.GetStringForKey(power_d.m_localizeKey);
 
 			if (m_skinIcon != null)
 				m_skinIcon.sprite = _setting.m_icon;

@@ -126,6 +126,7 @@ public class ScreenshotSystem : MonoBehaviour
         _instance._texture.ReadPixels(new Rect(0, height, _width, _width), 0, 0);
         _instance._texture.Apply();
         _instance._dirty = true;
+        File.WriteAllBytes(FilePath(), _instance._texture.EncodeToPNG());
 
         camera.cullingMask = oldMask;
         camera.targetTexture = null;

@@ -92,6 +92,7 @@ public class MenuTests
         Play.Find<RewardController>().Open();
         Host.Frame();
         Assert.Equal(l_tokens + 1, Game.User.m_tokens.Sum(t => t.m_count));
+        Assert.Contains(Object.FindObjectsOfType<PowerDisplay>(), p => p.m_name.text.Length > 0 && !p.m_name.text.StartsWith("power."));
         Assert.Equal(4, Game.User.m_skins.Count);
         Assert.Equal((2, 1, 2, 1), (Game.User.m_rewardCounter, Game.User.m_rewardCommonCounter, l_events.Count<ClaimRewardEvent>(), l_events.Count<NewSkinEvent>()));
         Assert.NotSame(l_race, Game.User.m_race);

@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -124,6 +125,12 @@ public class SystemTests
         Assert.Equal(2, AndroidJavaObject.Calls.Count(c => c.EndsWith(l_text)));
         Assert.Equal(1, l_got.m_count);
 
+        // Without a share camera the game camera's screenshot is the one written.
+        l_shot.m_share = null;
+        File.Delete(ScreenshotSystem.FilePath());
+        l_shot.ShareScore();
+        Assert.True(File.Exists(ScreenshotSystem.FilePath()));
+
         int l_calls = AndroidJavaObject.Calls.Count;
         NativeReviewRequest.RequestReview();
         Assert.Equal(l_calls, AndroidJavaObject.Calls.Count);
@@ -224,6 +231,8 @@ public class SystemTests
             }
         });
 
+        CultureInfo l_culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH"); // a device on the Thai (Buddhist) calendar reads the server's date
         Play.Boot();
         Play.Find<NetworkSystem>().pingUrl = l_url;
         NetworkSystem.isOnline = false;
@@ -240,6 +249,7 @@ public class SystemTests
 
         l_server.Close();
         Assert.True(Wait(() => !NetworkSystem.isOnline));
+        CultureInfo.CurrentCulture = l_culture;
     }
 
     [Fact]
@@ -268,6 +278,13 @@ public class SystemTests
         Assert.Equal((0, CameraClearFlags.Color), (l_camera.cullingMask, l_camera.clearFlags));
         l_effect.enabled = false;
         Assert.Equal((5, CameraClearFlags.Skybox), (l_camera.cullingMask, l_camera.clearFlags));
+
+        // The shader cleared while the frame is frozen: the effect turns off and the frame passes through.
+        l_effect.enabled = true;
+        Host.Frame();
+        l_effect.m_blurShader = null;
+        Host.Frame();
+        Assert.Equal((false, 5, CameraClearFlags.Skybox), (l_effect.enabled, l_camera.cullingMask, l_camera.clearFlags));
     }
 
     [Fact]
