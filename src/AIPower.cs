@@ -214,20 +214,18 @@ public class AIPower : MonoBehaviour
                         }
                     }
 
-                    if (_powerType == PowerType.Thunder)
+                    if (_powerType == PowerType.Thunder && PowerSystem.m_thunderCooldown > 0f)
                     {
-                        if (PowerSystem.m_thunderCooldown <= 0f)
-                        {
-                            PowerSystem.m_thunderCooldown = 2f;
-                        }
-                        else
-                        {
-                            condition = false;
-                        }
+                        condition = false;
                     }
 
                     if (Random.Range(0, 5) == 0 && condition)
                     {
+                        if (_powerType == PowerType.Thunder)
+                        {
+                            PowerSystem.m_thunderCooldown = 2f;
+                        }
+
                         decision = true;
                         Trigger();
                     }
@@ -244,7 +242,7 @@ public class AIPower : MonoBehaviour
                     {
                         Transform blob = GameplayController.Blobs[i];
                         float dist = Vector3.Distance(_transform.position, blob.position);
-                        if (dist < 10f)
+                        if (_transform != blob && dist < 10f)
                         {
                             count++;
                         }

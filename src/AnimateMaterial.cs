@@ -5,7 +5,7 @@ public class AnimateMaterial : MonoBehaviour
     public Material m_material;
     public Vector2 m_speed;
 
-    static Vector2 _value;
+    Vector2 _value;
 
     void Awake()
     {

@@ -517,8 +517,7 @@ public class Blob : MonoBehaviour, IForwardCollision2D {
     }
 
     public void HandleCollision2D(Collision2D collision) {
-        collision.GetContacts(_contactPoints);
-        if (_contactPoints.Length > 0 && _impactCooldown <= 0) {
+        if (collision.GetContacts(_contactPoints) > 0 && _impactCooldown <= 0) {
             // Only the first contact is checked, and only impulses above 1.5 count as hits; the
             // 0.25 s cooldown from Impact stops one bump from firing several times.
             if (_contactPoints[0].normalImpulse > 1.5f) {

@@ -39,16 +39,16 @@ public class CryptoSystem : Singleton<CryptoSystem>
 
 	public static byte[] EncryptionBytes (byte[] p_input)
 	{
-		Aes _aes = CreateAes ();
-		ICryptoTransform _encryptor = _aes.CreateEncryptor ();
+		using Aes _aes = CreateAes ();
+		using ICryptoTransform _encryptor = _aes.CreateEncryptor ();
 		return _encryptor.TransformFinalBlock (p_input, 0, p_input.Length);
 	}
 
 	public static string EncryptionWithKey (string p_text, string p_key)
 	{
 		byte[] _data = Encoding.Unicode.GetBytes (p_text);
-		Aes _aes = CreateAesWithKey (p_key);
-		ICryptoTransform _encryptor = _aes.CreateEncryptor ();
+		using Aes _aes = CreateAesWithKey (p_key);
+		using ICryptoTransform _encryptor = _aes.CreateEncryptor ();
 		return Convert.ToBase64String (_encryptor.TransformFinalBlock (_data, 0, _data.Length));
 	}
 
@@ -60,8 +60,8 @@ public class CryptoSystem : Singleton<CryptoSystem>
 
 	public static byte[] DecryptionBytes (byte[] p_input)
 	{
-		Aes _aes = CreateAes ();
-		ICryptoTransform _decryptor = _aes.CreateDecryptor ();
+		using Aes _aes = CreateAes ();
+		using ICryptoTransform _decryptor = _aes.CreateDecryptor ();
 		return _decryptor.TransformFinalBlock (p_input, 0, p_input.Length);
 	}
 }

@@ -131,6 +131,7 @@ public class LeaguePanel : MonoBehaviour
                                 SocialGameSystem.TopPlayers[i].m_name = userProfiles[i].userName;
                             }
                         }
+                        NotificationSystem.Publish(new TopPlayersUpdateEvent());
                     });
                 }
                 NotificationSystem.Publish(new TopPlayersUpdateEvent());

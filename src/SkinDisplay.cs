@@ -423,11 +423,13 @@ public class SkinDisplay : MonoBehaviour, ISkinDisplay
 
             if (m_matAdd != null)
             {
+                Destroy(_matAdd);
                 _matAdd = Instantiate(m_matAdd);
             }
 
             if (m_matBody != null)
             {
+                Destroy(_matBody);
                 _matBody = Instantiate(m_matBody);
             }
 
