@@ -1,5 +1,5 @@
 /*
- * Job 23, scene behaviours: SceneGame's camera rig, backdrop, environment and race bar, then the
+ * Scene behaviours: SceneGame's camera rig, backdrop, environment and race bar, then the
  * behaviours no scene hosts, each on a plain object.
  */
 using System.Linq;

@@ -1,5 +1,5 @@
 /*
- * Job 4, player powers: the three power buttons of SceneGame through PowerSystem, then the rules the
+ * Player powers: the three power buttons of SceneGame through PowerSystem, then the rules the
  * powers rest on (Move's jumps and speeds, Kill, Stain, Cloud, the ultis, the laser ring, the bomb
  * launcher, death and respawn), on the blobs GameplayController spawns.
  */

@@ -1,6 +1,6 @@
 /*
- * The race and what follows it (jobs 2, 3, 5, 12, 14) through the example's scenes, and the race's
- * progress rules (RaceSystem).
+ * The race and what follows it (tutorial, game-over screen, ads, leaderboard) through the
+ * example's scenes, and the race's progress rules (RaceSystem).
  */
 using System.Collections.Generic;
 using System.Linq;

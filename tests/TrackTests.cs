@@ -1,5 +1,5 @@
 /*
- * Job 18, track editing: PatternEdgeContainer builds a segment from an edge and rebuilds it when a
+ * Track editing: PatternEdgeContainer builds a segment from an edge and rebuilds it when a
  * point is deleted or duplicated.
  */
 using System.Collections.Generic;
