@@ -36,7 +36,7 @@ public class AI : MonoBehaviour
             power.SetPower(_setting.m_powerA);
             _aiPowers.Add(power);
         }
-        if (Bloop.Game.User.m_leaguePoint > (float)25)
+        if (Bloop.Game.User.m_leaguePoint > 25)
         {
             AIPower power = gameObject.AddComponent<AIPower>();
             power.SetPower(_setting.m_powerB);
@@ -44,7 +44,7 @@ public class AI : MonoBehaviour
         }
         // The third power needs more than 75 league points and then a roll: at 175 points the
         // chance is Difficulty plus 0.5, which becomes certain once that sum reaches 1.
-        if (Bloop.Game.User.m_leaguePoint > (float)75 && Bloop.Game.Difficulty + Bloop.Game.User.m_leaguePoint / 350.0f > UnityEngine.Random.Range(0.0f, 1.0f))
+        if (Bloop.Game.User.m_leaguePoint > 75 && Bloop.Game.Difficulty + Bloop.Game.User.m_leaguePoint / 350.0f > UnityEngine.Random.Range(0.0f, 1.0f))
         {
             AIPower power = gameObject.AddComponent<AIPower>();
             power.SetPower(_setting.m_powerC);

@@ -78,9 +78,8 @@ public class Blob : MonoBehaviour, IForwardCollision2D {
     // Properties
     public bool Invincibility {
         get {
-            bool b = true;
             // True while the invincibility timer is positive or after the race is finished.
-            return _invincibility > 0 || m_raceFinish == b;
+            return _invincibility > 0 || m_raceFinish;
         }
     }
     public bool Killed { get { return _killed; } }
@@ -445,10 +444,10 @@ public class Blob : MonoBehaviour, IForwardCollision2D {
             _killer -= Time.deltaTime;
             // When the killer time runs out, the Kill component added by SetKiller is removed.
             if (_killer < 0) {
-                Kill p_kill = gameObject.GetComponent<Kill>();
+                Kill l_kill = gameObject.GetComponent<Kill>();
 
-                if (p_kill != null) {
-                    Destroy(p_kill);
+                if (l_kill != null) {
+                    Destroy(l_kill);
                 }
             }
         }
@@ -536,10 +535,10 @@ public class Blob : MonoBehaviour, IForwardCollision2D {
         _killer = p_killer;
         // Repeated calls only refresh the timer; the Kill component is added once and linked back
         // to this blob.
-        Kill p_kill = gameObject.GetComponent<Kill>();
-        if (p_kill == null) {
-            p_kill = gameObject.AddComponent<Kill>() as Kill;
-            p_kill.m_sender = this;
+        Kill l_kill = gameObject.GetComponent<Kill>();
+        if (l_kill == null) {
+            l_kill = gameObject.AddComponent<Kill>();
+            l_kill.m_sender = this;
         }
     }
 

@@ -97,8 +97,6 @@ public class GameOver : MonoBehaviour
 
 	private void UpdateContentStars()
 	{
-		bool input =  true;
-
 		if (m_halo != null)
 		{
 			m_halo.SetActive(_stars == 3);
@@ -111,7 +109,7 @@ public class GameOver : MonoBehaviour
 
 		Game.User.RaceCurrent.m_gameCount++;
 		m_skinSettingDisplay.SetSetting(Game.User.SkinSelected);
-		m_rewardProgress.SetActive(_rewardAvailable == input);
+		m_rewardProgress.SetActive(_rewardAvailable);
 		m_rewardUnavailable.SetActive(!_rewardAvailable);
 	}
 

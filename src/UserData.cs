@@ -48,8 +48,7 @@ public class TokenData
     {
         get
         {
-            bool _unlocked = (m_count >= Max(m_skinId, m_indexPower));
-            return _unlocked;
+            return m_count >= Max(m_skinId, m_indexPower);
         }
     }
 }
@@ -178,7 +177,7 @@ public class UserData
     {
         League _previous = LeagueCurrent;
         m_leaguePoint = Mathf.Clamp(m_leaguePoint + p_leaguePoint, 0, 99999999);
-        if ((object)_previous != (object)LeagueCurrent) Bloop.Game.m_animationLeagueUnlocked = true;
+        if (_previous != LeagueCurrent) Bloop.Game.m_animationLeagueUnlocked = true;
         while (m_difficultyBuffer.Count >= DifficultyBufferSize)
         {
             m_difficultyBuffer.RemoveAt(0);
