@@ -51,14 +51,14 @@ public class Collection : MonoBehaviour
 	private void UpdateSkinList()
 	{
 		_listSkins.Clear();
-		int uniquedSkin = 0;
+		int ownedSkinCount = 0;
 		for (int i = 0; i < Game.Data.m_skins.Count; i++)
 		{
 			var skin = Game.Data.m_skins[i];
 			if (Game.HasSkin(skin.m_id))
 			{
-				_listSkins.Insert(uniquedSkin, skin);
-				uniquedSkin++;
+				_listSkins.Insert(ownedSkinCount, skin);
+				ownedSkinCount++;
 			}
 			else
 			{

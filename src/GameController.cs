@@ -195,25 +195,25 @@ public class GameController : MonoBehaviour
 		Game.User.m_forcedAdGameCount++;
 		Stars = 0;
 
-		int l_league = 0;
+		int l_leaguePoints = 0;
 
 		if (Rank == 1)
 		{
 			Stars = 3;
-			l_league = 3;
+			l_leaguePoints = 3;
 		}
 		else if (Rank == 2)
 		{
 			Stars = 2;
-			l_league = 2;
+			l_leaguePoints = 2;
 		}
 		else if (Rank == 3)
 		{
 			Stars = 1;
-			l_league = 1;
+			l_leaguePoints = 1;
 		}
 
-		Game.User.AddLeaguePoint(l_league);
+		Game.User.AddLeaguePoint(l_leaguePoints);
 		NotificationSystem.Publish(new LeaguePointUpdateEvent());
 
 		RaceSystem.ProgressRace(Game.User.RaceCurrent.m_progression + Stars);

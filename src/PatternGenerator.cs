@@ -131,9 +131,9 @@ public class PatternGenerator : MonoBehaviour
         // The mesh is created only after every pattern is chosen, because its size is the final
         // _levelSize.
         _segment = SegmentGenerator.CreateSegment(m_segmentBorderPrefab, m_segmentPlanPrefab, _levelSize, transform);
-        var environumentData = EnvironmentController.SelectedEnvironmentData;
-        _segment.m_meshRendererPlanLeft.material = environumentData.m_materialPlan;
-        _segment.m_meshRendererBorderLeft.material = environumentData.m_materialBorder;
+        var environmentData = EnvironmentController.SelectedEnvironmentData;
+        _segment.m_meshRendererPlanLeft.material = environmentData.m_materialPlan;
+        _segment.m_meshRendererBorderLeft.material = environmentData.m_materialBorder;
 
 
 

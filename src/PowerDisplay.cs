@@ -83,8 +83,8 @@ public class PowerDisplay : MonoBehaviour
 				_material.SetFloat("_BrightnessAmount", (unlocked && skinUnlocked) ? 1.0f : 0.5f);
 			}
 
-			PowerData power_d = Bloop.Game.Data.m_powers.Find(p => p.m_type == power);
-			m_image.sprite = power_d.m_icon;
+			PowerData powerData = Bloop.Game.Data.m_powers.Find(p => p.m_type == power);
+			m_image.sprite = powerData.m_icon;
 
 			if (skinUnlocked && !unlocked)
 			{
@@ -103,7 +103,7 @@ public class PowerDisplay : MonoBehaviour
 				
 
 			if (m_name != null)
-				m_name.text = LanguageManager.GetStringForKey(power_d.m_localizeKey);
+				m_name.text = LanguageManager.GetStringForKey(powerData.m_localizeKey);
 
 			if (m_skinIcon != null)
 				m_skinIcon.sprite = _setting.m_icon;

@@ -16,66 +16,66 @@ public class PowerSystem : MonoBehaviour
 			m_thunderCooldown -= Time.deltaTime;
 	}
 
-	public static void Trigger(PowerType _powerType, Move p_move, Blob p_blob)
+	public static void Trigger(PowerType p_powerType, Move p_move, Blob p_blob)
 	{
-		PowerData powerData = Bloop.Game.Data.m_powers.Find(p => p.m_type == _powerType);
+		PowerData powerData = Bloop.Game.Data.m_powers.Find(p => p.m_type == p_powerType);
 
 		//Jump
-		if (_powerType == PowerType.ExtraJump || _powerType == PowerType.ExtraJump2 || _powerType == PowerType.ExtraJump3)
+		if (p_powerType == PowerType.ExtraJump || p_powerType == PowerType.ExtraJump2 || p_powerType == PowerType.ExtraJump3)
 		{
 			p_blob.m_display.Flash();
 			p_move.Jump(true);
 	    }
 	    //Extra
-	    else if (_powerType == PowerType.SpeedBoost || _powerType == PowerType.SpeedBoost2)
+	    else if (p_powerType == PowerType.SpeedBoost || p_powerType == PowerType.SpeedBoost2)
 	    {
 			p_blob.m_display.Flash();
 			p_move.Boost(Vector3.right);
 		}
-	    else if (_powerType == PowerType.Shield || _powerType == PowerType.Shield2)
+	    else if (p_powerType == PowerType.Shield || p_powerType == PowerType.Shield2)
 	    {
 			p_blob.SetShield(5.0f);
 		}
 		//Spawns
-		else if (_powerType == PowerType.Jelly || _powerType == PowerType.Jelly2 || _powerType == PowerType.Jelly3 ||
-				 _powerType == PowerType.SpiderWeb || _powerType == PowerType.SpiderWeb2 || _powerType == PowerType.SpiderWeb3 ||
-				 _powerType == PowerType.Poo || _powerType == PowerType.Poo2 || _powerType == PowerType.Poo3 ||
-				 _powerType == PowerType.Mine || _powerType == PowerType.Mine2 || _powerType == PowerType.Mine3 ||
-				 _powerType == PowerType.Bomb || _powerType == PowerType.Bomb2)
+		else if (p_powerType == PowerType.Jelly || p_powerType == PowerType.Jelly2 || p_powerType == PowerType.Jelly3 ||
+				 p_powerType == PowerType.SpiderWeb || p_powerType == PowerType.SpiderWeb2 || p_powerType == PowerType.SpiderWeb3 ||
+				 p_powerType == PowerType.Poo || p_powerType == PowerType.Poo2 || p_powerType == PowerType.Poo3 ||
+				 p_powerType == PowerType.Mine || p_powerType == PowerType.Mine2 || p_powerType == PowerType.Mine3 ||
+				 p_powerType == PowerType.Bomb || p_powerType == PowerType.Bomb2)
 	    {
 			_pos = p_move.transform.position - Vector3.right;
 
-			if (_powerType == PowerType.Jelly || _powerType == PowerType.Jelly2 || _powerType == PowerType.Jelly3 ||
-				_powerType == PowerType.SpiderWeb || _powerType == PowerType.SpiderWeb2 || _powerType == PowerType.SpiderWeb3)
+			if (p_powerType == PowerType.Jelly || p_powerType == PowerType.Jelly2 || p_powerType == PowerType.Jelly3 ||
+				p_powerType == PowerType.SpiderWeb || p_powerType == PowerType.SpiderWeb2 || p_powerType == PowerType.SpiderWeb3)
 			{
 				_pos.x -= 0.5f;
 			}
 
 			Quaternion rot = Quaternion.identity;
 
-			if (_powerType == PowerType.Jelly || _powerType == PowerType.Jelly2 || _powerType == PowerType.Jelly3 ||
-				_powerType == PowerType.SpiderWeb || _powerType == PowerType.SpiderWeb2 || _powerType == PowerType.SpiderWeb3)
+			if (p_powerType == PowerType.Jelly || p_powerType == PowerType.Jelly2 || p_powerType == PowerType.Jelly3 ||
+				p_powerType == PowerType.SpiderWeb || p_powerType == PowerType.SpiderWeb2 || p_powerType == PowerType.SpiderWeb3)
 			{
 				rot = Quaternion.Euler(Vector3.forward * Random.Range(0, 360));
 			}
 
 			GameObject go = PoolManager.SpawnObject(powerData.m_object, _pos, rot);
 			Kill kill = go.GetComponent<Kill>();
-			Stain stick = go.GetComponent<Stain>();
+			Stain stain = go.GetComponent<Stain>();
 
 			if (kill != null)
 				kill.m_sender = p_blob;
 
-			if (stick != null)
-				stick.m_sender = p_blob;
+			if (stain != null)
+				stain.m_sender = p_blob;
 
-			if (_powerType == PowerType.Poo || _powerType == PowerType.Poo2 || _powerType == PowerType.Poo3)
+			if (p_powerType == PowerType.Poo || p_powerType == PowerType.Poo2 || p_powerType == PowerType.Poo3)
 				AudioSystem.PlaySFX("PooThrow", p_blob.m_audioSource, false);
 			else
 				AudioSystem.PlaySFX("PowerAppear", p_blob.m_audioSource, false);
 		}
-		else if (_powerType == PowerType.Fireball || _powerType == PowerType.Fireball2 || _powerType == PowerType.Fireball3 ||
-			     _powerType == PowerType.Slime || _powerType == PowerType.Slime2 || _powerType == PowerType.Slime3)
+		else if (p_powerType == PowerType.Fireball || p_powerType == PowerType.Fireball2 || p_powerType == PowerType.Fireball3 ||
+			     p_powerType == PowerType.Slime || p_powerType == PowerType.Slime2 || p_powerType == PowerType.Slime3)
 	    {
 			_pos = p_move.transform.position + Vector3.up + Vector3.right;
 			GameObject go = PoolManager.SpawnObject(powerData.m_object, _pos, Quaternion.identity);
@@ -91,16 +91,16 @@ public class PowerSystem : MonoBehaviour
 			if (kill != null)
 				kill.m_sender = p_blob;
 
-			Stain stick = go.GetComponent<Stain>();
-			if (stick != null)
-				stick.m_sender = p_blob;
+			Stain stain = go.GetComponent<Stain>();
+			if (stain != null)
+				stain.m_sender = p_blob;
 
-			if (_powerType == PowerType.Fireball || _powerType == PowerType.Fireball2 || _powerType == PowerType.Fireball3)
+			if (p_powerType == PowerType.Fireball || p_powerType == PowerType.Fireball2 || p_powerType == PowerType.Fireball3)
 				AudioSystem.PlaySFX("FireballThrow", p_blob.m_audioSource, false);
 			else
 				AudioSystem.PlaySFX("SlimeballThrow", p_blob.m_audioSource, false);
 		}
-	    else if (_powerType == PowerType.MiniThunder || _powerType == PowerType.MiniThunder2)
+	    else if (p_powerType == PowerType.MiniThunder || p_powerType == PowerType.MiniThunder2)
 	    {
 	    	AudioSystem.PlaySFX("ThunderThrow", p_blob.m_audioSource, false);
 
@@ -117,7 +117,7 @@ public class PowerSystem : MonoBehaviour
 			GameObject go = PoolManager.SpawnObject(powerData.m_object, cloudPos, Quaternion.identity);
 			go.GetComponent<Cloud>().SetTarget(target.GetComponent<Blob>(), target);
 		}
-		else if (_powerType == PowerType.Thunder)
+		else if (p_powerType == PowerType.Thunder)
 	    {
 			Vector3 pos = Vector3.up;
 			pos.x += p_blob.transform.position.x;
@@ -139,7 +139,7 @@ public class PowerSystem : MonoBehaviour
 			NotificationSystem.Publish(new PowerCloudEvent());
 		}
 		//Amulet
-		else if (_powerType == PowerType.HotChili)
+		else if (p_powerType == PowerType.HotChili)
 		{
 			p_blob.m_display.Flash();
 			p_blob.SetUlti(6.0f);
@@ -149,7 +149,7 @@ public class PowerSystem : MonoBehaviour
 
 			NotificationSystem.Publish(new PowerCloudEvent());
 		}
-		else if (_powerType == PowerType.Invincibility)
+		else if (p_powerType == PowerType.Invincibility)
 		{
 			p_blob.m_display.Flash();
 			p_blob.SetUlti(6.0f);
@@ -159,7 +159,7 @@ public class PowerSystem : MonoBehaviour
 
 			NotificationSystem.Publish(new PowerCloudEvent());
 		}
-		else if (_powerType == PowerType.SuperSaiyan)
+		else if (p_powerType == PowerType.SuperSaiyan)
 		{
 			p_blob.m_display.Flash();
 			p_blob.SetUlti(6.0f);
@@ -169,7 +169,7 @@ public class PowerSystem : MonoBehaviour
 
 			NotificationSystem.Publish(new PowerCloudEvent());
 		}
-		else if (_powerType == PowerType.DarkSide)
+		else if (p_powerType == PowerType.DarkSide)
 		{
 			AudioSystem.PlaySFX("LaserThrow", p_blob.m_audioSource, false);
 
@@ -181,7 +181,7 @@ public class PowerSystem : MonoBehaviour
 
 			NotificationSystem.Publish(new PowerCloudEvent());
 		}
-		else if (_powerType == PowerType.BombLauncher)
+		else if (p_powerType == PowerType.BombLauncher)
 		{
 			p_blob.m_display.Flash();
 
@@ -194,7 +194,7 @@ public class PowerSystem : MonoBehaviour
 
 			NotificationSystem.Publish(new PowerCloudEvent());
 		}
-		else if (_powerType == PowerType.LaserRing || _powerType == PowerType.LaserRing2)
+		else if (p_powerType == PowerType.LaserRing || p_powerType == PowerType.LaserRing2)
 		{
 			AudioSystem.PlaySFX("LaserThrow", p_blob.m_audioSource, false);
 			p_blob.SetLaserRing(3.0f, false);

@@ -102,8 +102,8 @@ public class ScreenshotController : MonoBehaviour
             }
             if (m_share != null)
             {
-                var newnshareObject = Instantiate(m_share);
-                ScreenshotSystem.CaptureScreenshot(newnshareObject);
+                var shareObject = Instantiate(m_share);
+                ScreenshotSystem.CaptureScreenshot(shareObject);
             }
             else
             {

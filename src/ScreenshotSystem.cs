@@ -111,19 +111,19 @@ public class ScreenshotSystem : MonoBehaviour
         {
             pos /= 2f;
         }
-        int height = (int)pos.y - _width / 2;
+        int y = (int)pos.y - _width / 2;
         if (_height - pos.y < _width / 2)
         {
-            height = _height - _width;
+            y = _height - _width;
         }
         else if(pos.y <_width/2)
         {
-            height = 0;    
+            y = 0;    
         }
         camera.targetTexture = _instance._renderTexture;
         camera.Render();
         RenderTexture.active = _instance._renderTexture;
-        _instance._texture.ReadPixels(new Rect(0, height, _width, _width), 0, 0);
+        _instance._texture.ReadPixels(new Rect(0, y, _width, _width), 0, 0);
         _instance._texture.Apply();
         _instance._dirty = true;
         File.WriteAllBytes(FilePath(), _instance._texture.EncodeToPNG());

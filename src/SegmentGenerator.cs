@@ -73,10 +73,10 @@ public static class SegmentGenerator
         segment.m_meshFilterPlanLeft.sharedMesh.vertices = segment.m_VertexPlanArray;
         segment.m_meshFilterPlanLeft.sharedMesh.triangles = Triangles(size);
 
-        for (int ijk = 0; ijk < uv.Length; ijk++)
+        for (int i = 0; i < uv.Length; i++)
         {
-            int index = (ijk / 2);
-            uv[ijk] = new Vector2(ijk % 2 == 0 ? 1f : 0f, (float)index / (m_segmentResolution - 1));
+            int index = (i / 2);
+            uv[i] = new Vector2(i % 2 == 0 ? 1f : 0f, (float)index / (m_segmentResolution - 1));
         }
 
         segment.m_meshFilterBorderLeft.sharedMesh.uv = uv;

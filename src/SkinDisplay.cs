@@ -527,9 +527,9 @@ public class SkinDisplay : MonoBehaviour, ISkinDisplay
     {
         _stain = p_stain;
 
-        float a = UnityEngine.Random.Range(0,2) == 0? 1f : -1f;
-        float b = UnityEngine.Random.Range(0,2) == 0? 1f : -1f;
-        _matBody.SetTextureOffset("_DetailTex",new Vector2(0.3f*a,0.3f*b));
+        float signX = UnityEngine.Random.Range(0,2) == 0? 1f : -1f;
+        float signY = UnityEngine.Random.Range(0,2) == 0? 1f : -1f;
+        _matBody.SetTextureOffset("_DetailTex",new Vector2(0.3f*signX,0.3f*signY));
         _matBody.SetTexture("_DetailTex",p_type == StainType.Poo ? Game.Data.m_stainPoo : Game.Data.m_stainSlime);
         
         SetSad();

@@ -258,17 +258,17 @@ namespace Bloop
             SaveUser();
         }
 
-        public static void UnlockSkin (SkinSetting _setting)
+        public static void UnlockSkin (SkinSetting p_setting)
         {
-            if (_setting != null)
+            if (p_setting != null)
             {
                 AudioSystem.PlaySFX("Reward");
                 GameObject _gift = Popup.Display(Data.m_skinUnlocked, true);
-                _gift.GetComponent<RewardDisplay>().m_skin = _setting;
+                _gift.GetComponent<RewardDisplay>().m_skin = p_setting;
                 _gift.GetComponent<Canvas>().worldCamera = Camera.main;
-                _gift.GetComponent<SkinSettingDisplay>().SetSetting(_setting);
+                _gift.GetComponent<SkinSettingDisplay>().SetSetting(p_setting);
                 _gift.GetComponent<SkinSettingDisplay>().SetState(SkinState.Victory);
-                AddSkin(_setting);
+                AddSkin(p_setting);
             }
         }
 
