@@ -97,7 +97,7 @@ public class AIPower : MonoBehaviour
 
                 }
                 //Behind
-                else if (_powerType == PowerType.Jelly || _powerType == PowerType.Jelly2 || _powerType == PowerType.Jelly3 || _powerType == PowerType.Poo || _powerType == PowerType.Poo2 || _powerType == PowerType.Poo3 || _powerType == PowerType.Mine || _powerType == PowerType.Mine2 || _powerType == PowerType.Mine3 | _powerType == PowerType.SpiderWeb | _powerType == PowerType.SpiderWeb2 || _powerType == PowerType.SpiderWeb3 || _powerType == PowerType.Bomb || _powerType == PowerType.Bomb2)
+                else if (_powerType == PowerType.Jelly || _powerType == PowerType.Jelly2 || _powerType == PowerType.Jelly3 || _powerType == PowerType.Poo || _powerType == PowerType.Poo2 || _powerType == PowerType.Poo3 || _powerType == PowerType.Mine || _powerType == PowerType.Mine2 || _powerType == PowerType.Mine3 || _powerType == PowerType.SpiderWeb || _powerType == PowerType.SpiderWeb2 || _powerType == PowerType.SpiderWeb3 || _powerType == PowerType.Bomb || _powerType == PowerType.Bomb2)
                 {
 
                     for (int i = 0; i < GameplayController.Blobs.Count; i++)

@@ -41,8 +41,8 @@ public class BlurBrightness : MonoBehaviour
     /// <summary>
     /// Nullable so OnDisable restores only the camera settings that were actually overwritten.
     /// </summary>
-    System.Nullable<int> _cameraCullingMask;
-    System.Nullable<CameraClearFlags> _cameraClearFlags;
+    int? _cameraCullingMask;
+    CameraClearFlags? _cameraClearFlags;
     bool _supportDX11 = false;
 
     Material CheckShaderAndCreateMaterial(Shader p_s, Material p_m2Create) {

@@ -117,12 +117,12 @@ public class EnvironmentController : MonoBehaviour
 
 			if (_data.m_additionalObject != null)
 			{
-				GameObject l_instance = GameObject.Instantiate(_data.m_additionalObject);
+				GameObject.Instantiate(_data.m_additionalObject);
 			}
 
 			if (_data.m_cameraObject != null)
 			{
-				GameObject l_instance = GameObject.Instantiate(_data.m_cameraObject, m_rootCamera);
+				GameObject.Instantiate(_data.m_cameraObject, m_rootCamera);
 			}
 
 			if (_data.m_backgroundObject != null)

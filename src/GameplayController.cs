@@ -320,7 +320,7 @@ public class GameplayController : MonoBehaviour
             {
                 if (t.position.x > _player.position.x) { _racePosition++; }
 
-                _pos.x = Mathf.Clamp01(t.transform.position.x / RaceLength) * m_raceBarOpponentParent.rect.width;
+                _pos.x = Mathf.Clamp01(t.position.x / RaceLength) * m_raceBarOpponentParent.rect.width;
                 _pos.y = 0f;
 
                 m_raceBarOpponents[opponentPosCount].anchoredPosition = _pos;
