@@ -5,7 +5,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace Daltara.Stickers
+namespace Agens.Stickers
 {
 	public class Sticker : ScriptableObject
 	{

@@ -3,7 +3,7 @@
  */
 using System;
 
-namespace Daltara.Stickers
+namespace Agens.Stickers
 {
 	[Serializable]
 	public class SigningSettings
